@@ -24,7 +24,7 @@ public class ApplicationModel
 	private static readonly string USER_INFO			= "userInfo";
 	private static readonly string COLOR_THEME 			= "colortheme";
 	private static readonly string VERSION 				= "version";
-    private static readonly string HOST                 = "https://gameapi.paintbook.example";
+    private static readonly string HOST                 = System.Environment.GetEnvironmentVariable("PAINTBOOK_HOST") ?? "https://gameapi.paintbook.example";
     public static readonly string CATE_LIST_URL			= HOST+ "/coloring/cateList";
     public static readonly string CATE_DETAIL_URL       = HOST + "/coloring/cateDetail";
 

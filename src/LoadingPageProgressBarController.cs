@@ -51,7 +51,7 @@ public class LoadingPageProgressBarController : MonoBehaviour {
 
 	IEnumerator waitTimeAndLoadSence(float waitInSeconds , string sceneName) {       
 		this.transform.GetChild(1).GetComponent<Text>().text = "加载素材完成^o^";
-		Debug.Log ("after reload data is:" + JsonConvert.SerializeObject(ApplicationModel.CateResourceList [4]));
+		Debug.Log ("after reload data is:" + JsonConvert.SerializeObject(ApplicationModel.CateResourceList));
 		yield return new WaitForSeconds (waitInSeconds);
 		StopCoroutine (_coroutine);
 
