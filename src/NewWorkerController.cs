@@ -122,13 +122,15 @@ public class NewWorkerController : MonoBehaviour
         }
         checkTouch();
         checkForMultiTouch();
+        if (Input.touchCount == 0)
+            checkInputPc();
 
     }
 
 
     private void InitWorkShop()
     {
-      
+        colorHolds = false;
         pencilClocked = false;
         _lastMousePos = Vector2.zero;
         oldFillers = new Stack<FillInfo>();
@@ -487,6 +489,7 @@ public class NewWorkerController : MonoBehaviour
             if (Vector2.Distance(_lastMousePos, anchoredLocalPos) > PRESS_MARGIN)
             {
                 parentRectTransform.anchoredPosition += (anchoredLocalPos - _lastMousePos);
+                return;
             }
             //是否碰壁了，如果碰壁了则不响应这次点击
             float ratioX = (float)image.width / RECT_DEPEND_W;
