@@ -10,9 +10,9 @@ using UnityEngine;
 
 namespace cn.sharesdk.unity3d
 {
-    public enum ContentType { Auto, Text, Image }
+    public enum ContentType { Image }
 
-    public enum ResponseState { Begin, Success, Fail, Cancel }
+    public enum ResponseState { Success, Fail, Cancel }
 
     public enum PlatformType { Any }
 

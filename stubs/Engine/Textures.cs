@@ -13,7 +13,7 @@ namespace UnityEngine
 {
     public enum TextureFormat { RGBA32 = 4, ARGB32 = 5 }
 
-    public enum FilterMode { Point, Bilinear, Trilinear }
+    public enum FilterMode { Point, Bilinear }
 
     public class Texture : Object
     {
