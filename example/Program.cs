@@ -60,34 +60,38 @@ static class Example
         }
     }
 
-    // The engine's touch input: a Began frame, Moved frames, an Ended frame; the mouse follows the
-    // first finger.
+    // The engine's touch input: a Began frame, Moved frames, an Ended frame.
     static Touch Finger(Vector2 at, Vector2 from, TouchPhase phase) => new Touch { position = at, deltaPosition = at - from, phase = phase };
+
+    // One frame of touches; the mouse follows the first finger.
+    static void Fingers(params Touch[] touches) => Host.Frame(touches, touches[0].position);
 
     static void Drag(Vector2 from, Vector2 to)
     {
-        Host.Frame(new[] { Finger(from, from, TouchPhase.Began) }, from);
+        Fingers(Finger(from, from, TouchPhase.Began));
         int steps = from.x == to.x && from.y == to.y ? 0 : 5;
+        Vector2 at = from;
         for (int i = 1; i <= steps; i++)
-            Host.Frame(new[] { Finger(Vector2.Lerp(from, to, i / (float)steps), Vector2.Lerp(from, to, (i - 1) / (float)steps), TouchPhase.Moved) }, Vector2.Lerp(from, to, i / (float)steps));
-        Host.Frame(new[] { Finger(to, to, TouchPhase.Ended) }, to);
+        {
+            Vector2 next = Vector2.Lerp(from, to, i / (float)steps);
+            Fingers(Finger(next, at, TouchPhase.Moved));
+            at = next;
+        }
+        Fingers(Finger(to, to, TouchPhase.Ended));
     }
 
     static void Pinch(Vector2 centre, float d1, float d2)
     {
         int steps = Math.Max(1, (int)Math.Abs(d2 - d1) / 10);
-        Touch[] Fingers(float d, float before, TouchPhase phase) => new[]
+        Touch[] Pair(float d, float before, TouchPhase phase) => new[]
         {
             Finger(centre - new Vector2(d / 2, 0), centre - new Vector2(before / 2, 0), phase),
             Finger(centre + new Vector2(d / 2, 0), centre + new Vector2(before / 2, 0), phase),
         };
-        Host.Frame(Fingers(d1, d1, TouchPhase.Began), centre - new Vector2(d1 / 2, 0));
+        Fingers(Pair(d1, d1, TouchPhase.Began));
         for (int i = 1; i <= steps; i++)
-        {
-            float d = d1 + (d2 - d1) * i / steps;
-            Host.Frame(Fingers(d, d1 + (d2 - d1) * (i - 1) / steps, TouchPhase.Moved), centre - new Vector2(d / 2, 0));
-        }
-        Host.Frame(Fingers(d2, d2, TouchPhase.Ended), centre - new Vector2(d2 / 2, 0));
+            Fingers(Pair(d1 + (d2 - d1) * i / steps, d1 + (d2 - d1) * (i - 1) / steps, TouchPhase.Moved));
+        Fingers(Pair(d2, d2, TouchPhase.Ended));
     }
 
     static void MouseDrag(Vector2 from, Vector2 to)

@@ -101,7 +101,7 @@ public static class Harness
         }
         process.StandardInput.Close();
         Assert.True(process.WaitForExit(60000));
-        process.WaitForExit();
+        process.WaitForExit(); // without a timeout, it also waits for the last output lines
         return (output.ToString(), shows.ToArray());
     }
 
