@@ -101,6 +101,12 @@ public class ApplicationModel
 			SetColorThemesFirstTime();
 		}
 
+		//fetch userInfo
+		if(PlayerPrefs.HasKey(USER_INFO))
+		{
+			userInfo = JsonConvert.DeserializeObject<UserInfo>(PlayerPrefs.GetString(USER_INFO));
+		}
+
         //fetch version
         if(PlayerPrefs.HasKey(VERSION))
         {
