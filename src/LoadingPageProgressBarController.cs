@@ -24,6 +24,8 @@ public class LoadingPageProgressBarController : MonoBehaviour {
 
 	public bool isFinishLoadInfo = false;
 
+	bool isLoadingScene = false;
+
 	private RectTransform maskTransform;
 	private int progressBarStartPosX = 40;
 	private int progressBarPosXCurrent = 40;
@@ -51,6 +53,10 @@ public class LoadingPageProgressBarController : MonoBehaviour {
 
 	IEnumerator waitTimeAndLoadSence(float waitInSeconds , string sceneName) {       
 		this.transform.GetChild(1).GetComponent<Text>().text = "加载素材完成^o^";
+		if (isLoadingScene) {
+			yield break;
+		}
+		isLoadingScene = true;
 		Debug.Log ("after reload data is:" + JsonConvert.SerializeObject(ApplicationModel.CateResourceList));
 		yield return new WaitForSeconds (waitInSeconds);
 		StopCoroutine (_coroutine);
