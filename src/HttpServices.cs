@@ -118,6 +118,7 @@ public class NetWorkRequest : MonoBehaviour
             string thumbPath = img.thumbnailPath;
             //把下载的图像编码成PNG格式，并生成字节数组来存储 
             byte[] thumbData = thumbTexture.EncodeToPNG();
+            Destroy(thumbTexture);
             try
             {
                 Debug.Log("request url success" + img.thumbnailUrl);
@@ -130,6 +131,7 @@ public class NetWorkRequest : MonoBehaviour
                 print(ioe.ToString());
             }
         }
+        www.Dispose();
     }
 
     static IEnumerator loadAllCateResourceInfo()
@@ -234,6 +236,7 @@ public class NetWorkRequest : MonoBehaviour
 
             //把下载的图像编码成PNG格式，并生成字节数组来存储 
             byte[] data = imageTexture.EncodeToPNG();
+            Destroy(imageTexture);
             try
             {
                 PublicToolController.FileCreatorBytes(data, path);
@@ -244,6 +247,7 @@ public class NetWorkRequest : MonoBehaviour
                 print(ioe.ToString());
             }
         }
+        www.Dispose();
     }
 
     public static IEnumerator downLoadImageByCategory()

@@ -94,6 +94,7 @@ public class ImageIsvisibleController : MonoBehaviour
             isDownLoad = true;
             transform.GetComponent<ImageDataController>().isDownLoad = true;
         }
+        www.Dispose();
     }
 
     /// <summary>

@@ -61,6 +61,7 @@ public class IsVisibleController : MonoBehaviour {
 
 			this.transform.GetComponent<CateDataController>().isDownLoad = true;
 		}
+		www.Dispose();
 	}
 
 	CateResource getCateResourceViaCid(int cid)

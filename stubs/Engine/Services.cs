@@ -110,7 +110,7 @@ namespace UnityEngine
     public class WWW
     {
         static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(10) };
-        readonly Task<(byte[], string)> request;
+        Task<(byte[], string)> request;
 
         public WWW(string url)
         {
@@ -130,6 +130,9 @@ namespace UnityEngine
                 return (null, e.Message);
             }
         }
+
+        // Lets go of the downloaded data; the request can't be read after it.
+        public void Dispose() => request = null;
 
         public bool isDone => request.IsCompleted;
         public string error => request.Result.Item2;
