@@ -507,6 +507,8 @@ public class NewWorkerController : MonoBehaviour
 
     bool isTouchEdge(int hitX, int hitY)
     {
+        if (hitX < 0 || hitY < 0 || hitX >= imageW || hitY >= imageH)
+            return true;
         int curPos = hitX + hitY * imageW;
         if (pixels[curPos] == Color.black || (pixels[curPos].a > IS_GRAY_NUM && (pixels[curPos].r + pixels[curPos].g + pixels[curPos].b) == 0))
         {
@@ -622,7 +624,7 @@ public class NewWorkerController : MonoBehaviour
                     RectTransformUtility.ScreenPointToLocalPointInRectangle(grandParentRectTransform, midPoint, Camera.main, out curInGrandParentPos);
 
                     Vector2 curAnchoredPos;
-                    RectTransformUtility.ScreenPointToLocalPointInRectangle(parentRectTransform, Input.mousePosition, Camera.main, out curAnchoredPos);
+                    RectTransformUtility.ScreenPointToLocalPointInRectangle(parentRectTransform, midPoint, Camera.main, out curAnchoredPos);
 
 
                     curDist = Input.GetTouch(0).position - Input.GetTouch(1).position;
@@ -655,7 +657,7 @@ public class NewWorkerController : MonoBehaviour
                     sizeAfter = new Vector2(4.0f, 4.0f);
                 }
                 Vector2 curAnchoredPos;
-                RectTransformUtility.ScreenPointToLocalPointInRectangle(parentRectTransform, Input.mousePosition, Camera.main, out curAnchoredPos);
+                RectTransformUtility.ScreenPointToLocalPointInRectangle(parentRectTransform, midPoint, Camera.main, out curAnchoredPos);
 
                 newScale(curAnchoredPos, sizeAfter);
             }
@@ -689,7 +691,7 @@ public class NewWorkerController : MonoBehaviour
 
     public void Undo()
     {
-        if (oldFillers.Count <= 0)
+        if (oldFillers.Count <= 0 || pencilClocked)
             return;
         FillInfo fillInf = oldFillers.Pop();
         Color32 drawedColor = new Color32(fillInf.oldColorRGBs[0], fillInf.oldColorRGBs[1], fillInf.oldColorRGBs[2], fillInf.oldColorRGBs[3]);
@@ -702,7 +704,7 @@ public class NewWorkerController : MonoBehaviour
 
     public void Redo()
     {
-        if (recalFillers.Count <= 0)
+        if (recalFillers.Count <= 0 || pencilClocked)
             return;
         FillInfo fillInf = recalFillers.Pop();
         Color32 drawedColor = new Color32(fillInf.newColorRGBs[0], fillInf.newColorRGBs[1], fillInf.newColorRGBs[2], fillInf.newColorRGBs[3]);
