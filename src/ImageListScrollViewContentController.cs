@@ -59,7 +59,7 @@ public class ImageListScrollViewContentController : MonoBehaviour {
 			try {  
 				File.WriteAllBytes (Application.persistentDataPath + "/" + uuid + ".txt", bytes);
 				img.SetDownload();
-				if(currentTotal%2 == 1){
+				if(currentTotal%2 == 0){
 					ShowLeftBtnViaImage (img);
 				}else{
 					ShowRightBtnViaImage (img);
@@ -138,8 +138,8 @@ public class ImageListScrollViewContentController : MonoBehaviour {
 
 	void ShowRightBtnViaImage(ResourceImg img){
 		Texture2D texture = ApplicationModel.GetTex2dFromImg (img);
-		addPanel.transform.FindChild ("BtnLeft").transform.GetComponent<Image> ().sprite = Sprite.Create (texture, new Rect (0, 0, texture.width, texture.height), new Vector2 (0.5f, 0.5f), 100.0f);
-		addPanel.transform.FindChild ("BtnLeft").transform.GetComponent<Button> ().onClick.AddListener (
+		addPanel.transform.FindChild ("BtnRight").transform.GetComponent<Image> ().sprite = Sprite.Create (texture, new Rect (0, 0, texture.width, texture.height), new Vector2 (0.5f, 0.5f), 100.0f);
+		addPanel.transform.FindChild ("BtnRight").transform.GetComponent<Button> ().onClick.AddListener (
 		()=>{
 		OnImageHit(img);
 		});
