@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
@@ -75,6 +76,7 @@ public class JobTests : IDisposable
         Assert.Matches(@"^Background Sprite\(loading-background .* Bilinear\)$", Harness.Shown(shows[0], "Background"));
         Assert.Contains("Text \"加载素材完成^o^\"", shows[1]);
         Assert.Contains("Umeng.Analytics.StartWithAppKeyAndChannelId", output);
+        Assert.Single(Regex.Matches(output, "restore prefab"));
         string[] names = { "东方韵", "动物", "花朵", "房子" };
         for (int i = 0; i < names.Length; i++)
         {
@@ -122,12 +124,13 @@ public class JobTests : IDisposable
     [Fact]
     public void ATapFillsItsRegionAndTouchOrMousePansAndZooms()
     {
-        string[] s = Work(
-            "show", TapLeft, "wait 0.3", "show", TapLine, "wait 0.3", "show",
+        (string output, string[] s) = Work(
+            "tap 540 200", "show", TapLeft, "wait 0.3", "show", TapLine, "wait 0.3", "show",
             "drag 300 800 500 900", "show", "wait 0.6", "show",
             "pinch 540 800 200 300", "show", "pinch 540 800 200 1000", "show", "pinch 540 800 600 100", "show",
             "mouse 810 815", "wait 0.3", "show", "mousedrag 300 800 400 800", "wait 0.3", "show",
-            "wheel 540 800 0.1", "show", "wheel 540 800 -0.1", "show", "click " + Shop + "TopBanner/Back").Shows;
+            "wheel 540 800 0.1", "show", "wheel 540 800 -0.1", "show", "click " + Shop + "TopBanner/Back");
+        Assert.DoesNotContain("Exception", output);
         Assert.NotEqual(Checksum(s[0], Place), Checksum(s[1], Place));
         Assert.Equal(Checksum(s[1], Place), Checksum(s[2], Place));
         Assert.Matches(@" @\((1199|1200)\.\d, (599|600)\.\d\)$", Harness.Shown(s[3], Panel));
