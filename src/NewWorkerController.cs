@@ -695,11 +695,8 @@ public class NewWorkerController : MonoBehaviour
             return;
         FillInfo fillInf = oldFillers.Pop();
         Color32 drawedColor = new Color32(fillInf.oldColorRGBs[0], fillInf.oldColorRGBs[1], fillInf.oldColorRGBs[2], fillInf.oldColorRGBs[3]);
-        if (!pencilClocked)
-        {
-            StartCoroutine(RevisedQueueFloodFillCoroutine(image, fillInf.x, fillInf.y, drawedColor, true, pixels, imageW, imageH));
-            recalFillers.Push(fillInf);
-        }
+        StartCoroutine(RevisedQueueFloodFillCoroutine(image, fillInf.x, fillInf.y, drawedColor, true, pixels, imageW, imageH));
+        recalFillers.Push(fillInf);
     }
 
     public void Redo()
@@ -708,10 +705,7 @@ public class NewWorkerController : MonoBehaviour
             return;
         FillInfo fillInf = recalFillers.Pop();
         Color32 drawedColor = new Color32(fillInf.newColorRGBs[0], fillInf.newColorRGBs[1], fillInf.newColorRGBs[2], fillInf.newColorRGBs[3]);
-        if (!pencilClocked)
-        {
-            StartCoroutine(RevisedQueueFloodFillCoroutine(image, fillInf.x, fillInf.y, drawedColor, true, pixels, imageW, imageH));
-            oldFillers.Push(fillInf);
-        }
+        StartCoroutine(RevisedQueueFloodFillCoroutine(image, fillInf.x, fillInf.y, drawedColor, true, pixels, imageW, imageH));
+        oldFillers.Push(fillInf);
     }
 }
