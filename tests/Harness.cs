@@ -80,7 +80,10 @@ public static class Harness
             process.StandardInput.WriteLine(sync);
             process.StandardInput.Flush();
             while (!Since(mark).Contains("> " + sync) && !process.HasExited) Thread.Sleep(10);
-            return Since(mark);
+            // Up to the sync line: what the frames of its wait print is not part of the command's output.
+            string since = Since(mark);
+            int end = since.IndexOf("> " + sync);
+            return end < 0 ? since : since.Substring(0, end);
         }
         List<string> shows = new List<string>();
         foreach (object command in commands)
