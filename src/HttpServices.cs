@@ -114,7 +114,7 @@ public class NetWorkRequest : MonoBehaviour
         }
         else
         {
-            Texture2D thumbTexture = www.texture as Texture2D;
+            Texture2D thumbTexture = www.texture;
             string thumbPath = img.thumbnailPath;
             //把下载的图像编码成PNG格式，并生成字节数组来存储 
             byte[] thumbData = thumbTexture.EncodeToPNG();
@@ -231,7 +231,7 @@ public class NetWorkRequest : MonoBehaviour
         }
         else
         {
-            Texture2D imageTexture = www.texture as Texture2D;
+            Texture2D imageTexture = www.texture;
             string path = img.path;
 
             //把下载的图像编码成PNG格式，并生成字节数组来存储 

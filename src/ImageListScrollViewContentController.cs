@@ -120,13 +120,13 @@ public class ImageListScrollViewContentController : MonoBehaviour {
 	}
 
 	void InitBottomNotePanle(int index){
-		GameObject panel = (GameObject)Instantiate(bottomItem, transform, false);
+		GameObject panel = Instantiate(bottomItem, transform, false);
 		panel.transform.localPosition = new Vector3 (0,  -(index / 2 * 499 + 58), 0);
 	}
 
 	void ShowLeftBtnViaImage(ResourceImg img){
 		rectTransform.sizeDelta = new Vector2 (rectTransform.sizeDelta.x, (currentTotal / 2) * 499 + 1050);
-		addPanel = (GameObject)Instantiate(scrollItem, transform, false);
+		addPanel = Instantiate(scrollItem, transform, false);
 		addPanel.transform.localPosition = new Vector3 (0,  -(60 + currentTotal / 2 * 499), 0);
 		Texture2D texture = ApplicationModel.GetTex2dFromImg (img);
 		addPanel.transform.FindChild ("BtnLeft").transform.GetComponent<Image> ().sprite = Sprite.Create (texture, new Rect (0, 0, texture.width, texture.height), new Vector2 (0.5f, 0.5f), 100.0f);
@@ -194,7 +194,7 @@ public class ImageListScrollViewContentController : MonoBehaviour {
 	void InitPanelViaImageList(ResourceImg left,ResourceImg right,int num){
 		Debug.Log ("InitPanelViaImageList left is" + JsonConvert.SerializeObject (left) + "InitPanelViaImageList right is" + JsonConvert.SerializeObject (right));
 		rectTransform.sizeDelta = new Vector2 (rectTransform.sizeDelta.x, num * 499 + 1050);
-		GameObject panel = (GameObject)Instantiate(scrollItem, transform, false);
+		GameObject panel = Instantiate(scrollItem, transform, false);
 		panel.transform.localPosition = new Vector3 (0,  -(60 + num * 499), 0);
 
 		if (left == null && right == null) {

@@ -50,13 +50,13 @@ public class MainCateListController : MonoBehaviour {
 
 	//设置最后底部的线
 	void InitBottomNotePanle(int index){
-		GameObject panel = (GameObject)Instantiate(bottomItem, transform, false);
+		GameObject panel = Instantiate(bottomItem, transform, false);
 		panel.transform.localPosition = new Vector3 (0, -(index * 1130 + 45), 0);
 	}
 
 	void InitScrollPanelViaCate(CateResource cate , int index , bool isShow){
 		rectTransform.sizeDelta = new Vector2(rectTransform.sizeDelta.x, (index + 1) * 1130 + 680);
-		GameObject panel = (GameObject)Instantiate(scrollItem, transform, false);
+		GameObject panel = Instantiate(scrollItem, transform, false);
 		panel.transform.localPosition = new Vector3 (0, -(index * 1130 + 618), 0);
 
 		if (isShow) {

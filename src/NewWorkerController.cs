@@ -135,7 +135,7 @@ public class NewWorkerController : MonoBehaviour
         _lastMousePos = Vector2.zero;
         oldFillers = new Stack<FillInfo>();
         recalFillers = new Stack<FillInfo>();
-        Color32 originCOlor32 = (Color32)(Color.white);
+        Color32 originCOlor32 = Color.white;
         Debug.Log("color1 black " + originCOlor32.r+", "+originCOlor32.g+", "+originCOlor32.b+"sum is :"+(originCOlor32.r+originCOlor32.g+originCOlor32.b));
         Debug.Log("screen width is:" + Screen.width);
         ApplicationModel.RestorePerfab();
@@ -151,9 +151,9 @@ public class NewWorkerController : MonoBehaviour
         parentObject = transform.parent.gameObject;
 
         Debug.Log("parentObject rectTransform :" + parentObject.name + ": " + parentObject.GetComponent<RectTransform>().position);
-        parentRectTransform = (RectTransform)parentObject.GetComponent<RectTransform>();
-        grandParentRectTransform = (RectTransform)parentRectTransform.parent.GetComponent<RectTransform>();
-        rectTransform = (RectTransform)GetComponent<RectTransform>();
+        parentRectTransform = parentObject.GetComponent<RectTransform>();
+        grandParentRectTransform = parentRectTransform.parent.GetComponent<RectTransform>();
+        rectTransform = GetComponent<RectTransform>();
         parentOriginPos = parentRectTransform.anchoredPosition;
         ScreenSize = new Vector2(Screen.width, Screen.height);
         originalPos = transform.position;
@@ -492,8 +492,8 @@ public class NewWorkerController : MonoBehaviour
                 return;
             }
             //是否碰壁了，如果碰壁了则不响应这次点击
-            float ratioX = (float)image.width / RECT_DEPEND_W;
-            float ratioY = (float)image.height / RECT_DEPEND_H;
+            float ratioX = image.width / RECT_DEPEND_W;
+            float ratioY = image.height / RECT_DEPEND_H;
             if(!isTouchEdge((int)(anchoredLocalPos.x* ratioX), (int)((anchoredLocalPos.y - rect_deviation) * ratioY))&&!pencilClocked)
             {
                 StartCoroutine(RevisedQueueFloodFillCoroutine(image, (int)(anchoredLocalPos.x * ratioX), (int)((anchoredLocalPos.y - rect_deviation) * ratioY), WorkShopManagerController.instance.GetPencilColor(), false, pixels, imageW, imageH));
@@ -521,7 +521,7 @@ public class NewWorkerController : MonoBehaviour
     {
         if(tarGetCol.r == 0.0f && tarGetCol.g == 0.0f && tarGetCol.b == 0.0f)
             tarGetCol = Color.white;
-        oldFillers.Push(new FillInfo((Color32)tarGetCol, (Color32)replaceColor, x, y));
+        oldFillers.Push(new FillInfo(tarGetCol, replaceColor, x, y));
     }
 
     void checkTouch()
@@ -532,8 +532,8 @@ public class NewWorkerController : MonoBehaviour
                 return;
             Vector2 anchoredLocalPos;    
             RectTransformUtility.ScreenPointToLocalPointInRectangle(parentRectTransform, Input.GetTouch(0).position, Camera.main, out anchoredLocalPos);
-            float ratioX = (float)image.width / RECT_DEPEND_W;
-            float ratioY = (float)image.height / RECT_DEPEND_H;
+            float ratioX = image.width / RECT_DEPEND_W;
+            float ratioY = image.height / RECT_DEPEND_H;
 
 
             Touch touch = Input.GetTouch(0);
