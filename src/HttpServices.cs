@@ -141,7 +141,6 @@ public class NetWorkRequest : MonoBehaviour
         yield return www;
         if (www.error != null)
         {
-            string m_info = www.error;
             yield return null;
         }
         else
@@ -467,7 +466,6 @@ public class NetWorkRequest : MonoBehaviour
         yield return www;
         if (www.error != null)
         {
-            string m_info = www.error;
             yield return null;
         }
         else

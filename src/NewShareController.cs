@@ -77,9 +77,7 @@ public class NewShareController : MonoBehaviour {
         string fileName = "small_paint_" + dateTime;
 
         Color32[] pixels = shareImage.GetPixels32();
-        Color blackTransparent = Color.black;
         Color overwriteColor = Color.white;
-        blackTransparent.a = 0f;
 
         for (int i = 0; i < pixels.Length; i++)
         {

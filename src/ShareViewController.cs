@@ -53,7 +53,7 @@ public class ShareViewController : MonoBehaviour
 				Color wtmColor = watermark.GetPixel (x-posX,y-posY);
 				// Alpha is the blend weight: a black watermark pixel with alpha 0.5 over white
 				// gives mid grey, and alpha 0 leaves the artwork unchanged.
-				Color finalColor = Color.Lerp (bgColor,wtmColor,wtmColor.a/1.0f);
+				Color finalColor = Color.Lerp (bgColor,wtmColor,wtmColor.a);
 				background.SetPixel (x, y, finalColor);
 			}
 		}

@@ -18,7 +18,6 @@ public class TopBannerColorController : MonoBehaviour
         
         this.img = this.GetComponent<Image>();
 		Color color;
-		color = new Color();
 		ColorUtility.TryParseHtmlString(ApplicationModel.ColorThemes[0].Colors[0],out color);
 
         this.img.color = color;

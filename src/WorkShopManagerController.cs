@@ -17,7 +17,6 @@ public class WorkShopManagerController : MonoBehaviour {
 			instance = this;
 		}
 		Color color;
-		color = new Color();
 		ColorUtility.TryParseHtmlString(ApplicationModel.ColorThemes[0].Colors[0],out color);
 
 		CurrentPencilColor = color;
