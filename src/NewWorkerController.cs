@@ -640,9 +640,9 @@ public class NewWorkerController : MonoBehaviour
                     {
                         sizeAfter = new Vector2(parentRectTransform.localScale.x - scale_factor, parentRectTransform.localScale.y - scale_factor);
                     }
-                    if (sizeAfter.x > 6.0f || sizeAfter.y > 6.0f)            // 把放大的尺寸强制为这个原则
+                    if (sizeAfter.x > MAXSCALE || sizeAfter.y > MAXSCALE)            // 把放大的尺寸强制为这个原则
                     {
-                        sizeAfter = new Vector2(6.0f, 6.0f);
+                        sizeAfter = new Vector2(MAXSCALE, MAXSCALE);
                     }
 
                     newScale(curAnchoredPos, sizeAfter);
