@@ -191,11 +191,11 @@ public class ImageListScrollViewContentController : MonoBehaviour {
 	}
 
 	//根据左右结构来设置imgList的样式
-	void InitPanelViaImageList(ResourceImg left,ResourceImg right,int num){
+	void InitPanelViaImageList(ResourceImg left,ResourceImg right,int row){
 		Debug.Log ("InitPanelViaImageList left is" + JsonConvert.SerializeObject (left) + "InitPanelViaImageList right is" + JsonConvert.SerializeObject (right));
-		rectTransform.sizeDelta = new Vector2 (rectTransform.sizeDelta.x, num * 499 + 1050);
+		rectTransform.sizeDelta = new Vector2 (rectTransform.sizeDelta.x, row * 499 + 1050);
 		GameObject panel = Instantiate(scrollItem, transform, false);
-		panel.transform.localPosition = new Vector3 (0,  -(60 + num * 499), 0);
+		panel.transform.localPosition = new Vector3 (0,  -(60 + row * 499), 0);
 
 		if (left == null && right == null) {
 			return;
